@@ -28,7 +28,7 @@ namespace TiktokTakipci
     /// Views are bound once in OnCreate, and their contents are reloaded from the network each time
     /// OnStart runs.
     /// </summary>
-    [Activity(Label = "AnaMain")]
+    [Activity(Label = "AnaMain", MainLauncher = true)]
     public class AnaMain : AndroidX.AppCompat.App.AppCompatActivity
     {
         TextView KullaniciName;
@@ -142,7 +142,7 @@ namespace TiktokTakipci
                 // parts and is added as it is, while "abc" gives one and gets "@" in front, so
                 // both load the ".../@abc" address.
                 string[] userNameParts = usernamee.Split('@');
-                string URL = "https://www.tiktok.com/";
+                string URL = System.Environment.GetEnvironmentVariable("TIKTOK_URL") ?? "https://www.tiktok.com/";
 
                 if (userNameParts.Length>1)
                 {
