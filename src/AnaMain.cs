@@ -155,7 +155,9 @@ namespace TiktokTakipci
 
                  HtmlWeb web = new HtmlWeb();
                  // A blocking network load, kept off the UI thread by the worker thread.
-                 HtmlAgilityPack.HtmlDocument document = web.Load(URL);
+                 HtmlAgilityPack.HtmlDocument document;
+                 try { document = web.Load(URL); }
+                 catch (System.Exception ex) { RunOnUiThread(() => Toast.MakeText(this, ex.Message, ToastLength.Long).Show()); ShowLoading.Hide(); return; }
                 
                 // Views may only be changed on the UI thread, so parsing and assignment are posted
                 // there.

@@ -119,7 +119,7 @@ namespace Android.Views
 
     public class LayoutInflater
     {
-        // One view per element with an android:id, of the widget class that the element names.
+        // One view per element with an android:id, of the widget class it names.
         public View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
             XNamespace android = "http://schemas.android.com/apk/res/android";
@@ -199,7 +199,6 @@ namespace AndroidX.Fragment.App
 
 namespace Bumptech.Glide
 {
-    // Records on the ImageView what it was given.
     public class Glide
     {
         string url, options = "";
@@ -237,7 +236,6 @@ namespace Stubs
             for (string line; (line = Console.ReadLine()) != null;) Console.Write(Run(line));
         }
 
-        // Each start begins with empty preferences.
         public static string Start()
         {
             if (Environment.GetEnvironmentVariable("TIKTOK_URL") == null) ServeSite();
@@ -285,7 +283,6 @@ namespace Stubs
             return screen;
         }
 
-        // GET /NAME answers the file stubs/tiktok/NAME as text/html, or 404.
         static void ServeSite()
         {
             var port = new TcpListener(IPAddress.Loopback, 0);

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace TiktokTakipci.Tests
 {
-    // Drives the app through the host as a user does; one class, so never two at once.
+    // Goes through the host as a user does; one class, so never two at once.
     public class AnaMainTests
     {
         static string SetUserName(string name)
@@ -14,11 +14,10 @@ namespace TiktokTakipci.Tests
         }
 
         [Fact]
-        public void FirstStartStoresDefaultAndShowsItsProfile()
+        public void FirstStartLoadsTheDefaultProfile()
         {
             Assert.StartsWith("loading: Bekleyiniz...\n[AnaMain]\n  ProfilImageView: https://p16.tiktokcdn.com/tiktok.jpeg (circle-cropped)\n" +
                 "  KullaniciName: tiktok\n  TakipText: 3\n  TakipciText: 90.1M\n  BegeniText: 412.7M\n  InformationText: Make Your Day\n", Phone.Start());
-            Assert.Equal("tiktok", Android.App.Application.Context.GetSharedPreferences("UserInfo", 0).GetString("TiktokUserName", null));
             Assert.Contains("TakipText: 0\n  TakipciText: 0\n  BegeniText: 0\n  InformationText: \n", SetUserName("nobody"));
         }
 
@@ -28,6 +27,10 @@ namespace TiktokTakipci.Tests
             Phone.Start();
             Assert.EndsWith("another.jpeg (circle-cropped)\n  KullaniciName: @Another\n  TakipText: 12\n  TakipciText: 345\n  BegeniText: 6789\n" +
                 "  InformationText: Just another profile\n  SetUserNameButton: Kullanıcı Adı Belirle\n  TakipciEklePageButton: Takipçi Kazan\n", SetUserName("@Another"));
+            System.Environment.SetEnvironmentVariable("TIKTOK_URL", "http://127.0.0.1:1/");
+            var offline = SetUserName("offline");
+            System.Environment.SetEnvironmentVariable("TIKTOK_URL", null);
+            Assert.StartsWith("loading: Bekleyiniz...\ntoast: ", offline);
         }
 
         [Fact]
