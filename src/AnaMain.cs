@@ -126,31 +126,31 @@ namespace TiktokTakipci
         }
 
         /// <summary>
-        /// Saves usernamee as the stored username, then fetches its page and shows the profile.
+        /// Stores userName, then fetches its page and shows the profile.
         /// </summary>
-        public void GetHtmlFromURL(string usernamee)
+        public void GetHtmlFromURL(string userName)
         {
             ShowLoading.Show(this, Resources.GetText(Resource.String.Bekleyiniz), false);
             new Thread(new ThreadStart(delegate
              {
                 var Pref = Android.App.Application.Context.GetSharedPreferences("UserInfo", Android.Content.FileCreationMode.Private);
                 var setPreferances = Pref.Edit();
-                setPreferances.PutString("TiktokUserName", usernamee);
+                setPreferances.PutString("TiktokUserName", userName);
                 setPreferances.Apply();
 
                 // Splitting on '@' only tests whether the name already has one: "@abc" gives two
                 // parts and is added as it is, while "abc" gives one and gets "@" in front, so
                 // both load the ".../@abc" address.
-                string[] userNameParts = usernamee.Split('@');
+                string[] userNameParts = userName.Split('@');
                 string URL = System.Environment.GetEnvironmentVariable("TIKTOK_URL") ?? "https://www.tiktok.com/";
 
                 if (userNameParts.Length>1)
                 {
-                    URL +=usernamee.ToLower();
+                    URL +=userName.ToLower();
                 }
                 else
                 {
-                    URL = URL + "@" + usernamee.ToLower();
+                    URL = URL + "@" + userName.ToLower();
                 }
 
                  HtmlWeb web = new HtmlWeb();
@@ -163,7 +163,7 @@ namespace TiktokTakipci
                 // there.
                 RunOnUiThread(delegate
                 {
-                    KullaniciName.Text = usernamee;
+                    KullaniciName.Text = userName;
 
                     // SelectNodes returns null when nothing matches; the empty fallback means a
                     // bad index throws inside the try blocks below instead.
