@@ -72,11 +72,11 @@ namespace TiktokTakipci
         private void TakipciEklePageButton_Click(object sender, System.EventArgs e)
         {
             var Pref = Android.App.Application.Context.GetSharedPreferences("UserInfo", Android.Content.FileCreationMode.Private);
-            string p1 = Pref.GetString("TiktokUserName", string.Empty);
+            string userName = Pref.GetString("TiktokUserName", string.Empty);
 
             // An empty username and the default one both lead to the dialog, so the step screens
             // are only reached with a name the user has set.
-            if (string.IsNullOrEmpty(p1))
+            if (string.IsNullOrEmpty(userName))
             {
                 Toast.MakeText(this, Resources.GetText(Resource.String.UserNameHint), ToastLength.Long).Show();
                 var Bildrim = new SerUserNameDialogFragment(this);
@@ -86,7 +86,7 @@ namespace TiktokTakipci
             {
                 // Matches the default that OnStart stores when nothing is saved; return keeps
                 // StartActivity from running.
-                if (p1 == "tiktok")
+                if (userName == "tiktok")
                 {
                     Toast.MakeText(this, Resources.GetText(Resource.String.UserNameHint), ToastLength.Long).Show();
                     var Bildrim = new SerUserNameDialogFragment(this);
@@ -107,11 +107,11 @@ namespace TiktokTakipci
         {
             base.OnStart();
             var Pref = Android.App.Application.Context.GetSharedPreferences("UserInfo", Android.Content.FileCreationMode.Private);
-            string p1 = Pref.GetString("TiktokUserName", string.Empty);
+            string userName = Pref.GetString("TiktokUserName", string.Empty);
 
             // On first launch the default is saved, so later clicks and starts find a value, and
             // then its page is loaded.
-            if (string.IsNullOrEmpty(p1))
+            if (string.IsNullOrEmpty(userName))
             {
                 var setPreferances = Pref.Edit();
                 setPreferances.PutString("TiktokUserName", "tiktok");
@@ -121,7 +121,7 @@ namespace TiktokTakipci
             }
             else
             {
-                GetHtmlFromURL(p1);
+                GetHtmlFromURL(userName);
             }  
         }
 
