@@ -154,7 +154,7 @@ namespace Android.Widget
         internal string Image = "";
     }
 
-    public enum ToastLength { Short, Long }
+    public enum ToastLength { Long }
 
     public class Toast
     {
